@@ -20,8 +20,8 @@ public class RoundRectangle : IPdfPCellEvent
           rect.Width,
           rect.Height, 8);
         cb.SetLineWidth(0);
-        cb.SetRGBColorStroke(rColor, gColor, bColor);
-        cb.SetRGBColorFill(255, 255, 255);
+        cb.SetRgbColorStroke(rColor, gColor, bColor);
+        cb.SetRgbColorFill(255, 255, 255);
         // Only Stroke is called, so the white fill colour set above is never painted and the box
         // stays unfilled.
         cb.Stroke();

@@ -1074,7 +1074,7 @@ namespace WindowsApplication1
             this.Text = "iPhone Text Messages " + ver.Major + "." + ver.Minor + "." + ver.Build + " (c) 2021 - All rights reserved";
             WriteLog(this.Text);
 
-            if (!File.Exists("System.Data.SQLite.DLL"))
+            if (!File.Exists("System.Data.SQLite.dll"))
             {
                 MessageBox.Show("Some required files are missing. Please reinstall the program and launch it from the Start Menu.");
                 Application.Exit();
@@ -1270,7 +1270,7 @@ namespace WindowsApplication1
 
                     if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                     {
-                        Document doc = new Document(PageSize.LETTER);
+                        Document doc = new Document(PageSize.Letter);
                         PdfWriter.GetInstance(doc, new FileStream(saveFileDialog1.FileName, FileMode.Create));
                         doc.Open();
 
@@ -1324,7 +1324,7 @@ namespace WindowsApplication1
                 string ph = "";
                 string me = "";
 
-                Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.BLACK);
+                Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.Black);
                 Paragraph prg = new Paragraph("\n\n", normal);
                 List<SMS> huge = lista_sms.Where(s => s.Number == Number).OrderBy(o => o.realDate).ToList();
                 if (huge[0].Address == huge[0].Number)
@@ -1396,7 +1396,7 @@ namespace WindowsApplication1
             tab1.LockedWidth = true;
             tab1.SetWidths(widths);
 
-            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.BOLD, BaseColor.BLACK);
+            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.BOLD, BaseColor.Black);
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(from, normal));
             cell.Colspan = 1;
@@ -1428,7 +1428,7 @@ namespace WindowsApplication1
             tab1.SetWidths(widths);
             tab1.KeepTogether = true;
 
-            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.BLACK);
+            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.Black);
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(date, normal));
             cell.Colspan = 2;
@@ -1469,7 +1469,7 @@ namespace WindowsApplication1
             tab1.SetWidths(widths);
             tab1.KeepTogether = true;
 
-            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.BLACK);
+            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.Black);
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(date, normal));
             cell.Colspan = 2;
@@ -1517,7 +1517,7 @@ namespace WindowsApplication1
             tab1.SetWidths(widths);
             tab1.KeepTogether = true;
 
-            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.BLACK);
+            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.Black);
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(date, normal));
             cell.Colspan = 2;
