@@ -77,7 +77,7 @@ namespace WindowsApplication1
                                 item.SmsDB = f;
                                 string dbFolder = Path.GetDirectoryName(f);
                                 
-                                if (dbFolder.EndsWith("\\3d"))
+                                if (dbFolder.EndsWith(Path.DirectorySeparatorChar + "3d"))
                                     dbFolder = dbFolder.Substring(0, dbFolder.Length - 2);
                                 else
                                     dbFolder += "\\";

@@ -113,16 +113,28 @@ public class Home
         thread.IsBackground = true;
         thread.SetApartmentState(ApartmentState.STA);
         thread.Start();
-        Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "the UI thread hung");
+        Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "the UI thread hung");
         if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
     }
 
-    /// <summary>Form1 created and loaded as Program starts it (Load runs when it is first shown).</summary>
+    /// <summary>
+    /// Form1 created and loaded as Program starts it (Load runs when it is first shown); a message
+    /// box on the way fails the test.
+    /// </summary>
     public static Form1 Start()
     {
         var form = new Form1();
-        form.Show();
-        Application.DoEvents();
+        Assert.Empty(WithDialogs(() => { form.Show(); Application.DoEvents(); }));
+        return form;
+    }
+
+    /// <summary>Starts the program and clicks its first backup, as a user opens it, with no message box.</summary>
+    public static Form1 Open()
+    {
+        Form1 form = Start();
+        ListView backups = Get<ListView>(form, "backups");
+        backups.Items[0].Focused = true;
+        Assert.Empty(WithDialogs(() => Call(form, "importSMSFromItunes_Click", backups, EventArgs.Empty)));
         return form;
     }
 
