@@ -141,7 +141,7 @@ public class Home
     /// <summary>
     /// Runs act, which opens modal windows; each time a new one comes on top, the next step gets it
     /// (a step that doesn't close it hands over to a window opened over it). Returns the texts of
-    /// the windows seen: a message box's message, else the window's own title.
+    /// the windows seen: a message box's message, else the window's title and labels.
     /// </summary>
     public static List<string> WithDialogs(Action act, params Action<Form>[] steps)
     {
@@ -156,7 +156,8 @@ public class Home
             if (top == null || top == last && DateTime.Now < deadline) return;
             last = top;
             FieldInfo message = top.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-            seen.Add(message != null ? (string)message.GetValue(top) : top.Text);
+            seen.Add(message != null ? (string)message.GetValue(top)
+                : string.Join(" ", top.Controls.OfType<Label>().Select(l => l.Text).Prepend(top.Text)).Trim());
             if (next < steps.Length && DateTime.Now < deadline) steps[next++](top);
             else top.Close();
         };
