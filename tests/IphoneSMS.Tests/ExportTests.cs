@@ -10,8 +10,6 @@ using Xunit;
 
 public class ExportTests
 {
-    const string LicenceWindow = "To unlock the 'Print' and 'SaveToPdf' buttons you need a license. Use the Purchase button to proceed. If you already purchased the license enter your email and press OK.";
-
     [Fact]
     public void Save_to_PDF_writes_each_contact_on_a_page_of_its_own_with_its_photo()
     {
@@ -61,7 +59,7 @@ public class ExportTests
                 foreach (string button in new[] { "export_button", "print_button" })
                 {
                     var seen = Home.WithDialogs(() => Home.Get<Button>(form, button).PerformClick(), w => Home.Click(w, "Cancel"));
-                    Assert.Equal(new[] { LicenceWindow }, seen);
+                    Assert.Equal(new[] { Home.LicenceWindow }, seen);
                 }
             }
         });

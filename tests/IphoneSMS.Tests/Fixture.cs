@@ -54,6 +54,8 @@ public class Home
     // SHA-1 of "MediaDomain-Library/SMS/Attachments/ab/01/IMG_0001.png": the photo's name in a backup.
     public const string PhotoFile = "054f5769d0cbf6f3a15c431cb5f26da55ef3e92d";
 
+    public const string LicenceWindow = "To unlock the 'Print' and 'SaveToPdf' buttons you need a license. Use the Purchase button to proceed. If you already purchased the license enter your email and press OK.";
+
     public readonly string Root = Path.Combine(Path.GetTempPath(), "iphonesms-" + Guid.NewGuid().ToString("N"));
     public string Backups { get { return Path.Combine(Root, "home", ".config", "Apple Computer", "MobileSync", "Backup"); } }
 
