@@ -527,36 +527,41 @@ namespace WindowsApplication1
             {
                 String Dsql = "select rowid,first,last,organization, value from ABPerson " +
                          "join ABMultiValue on ABPerson.RowID = ABMultiValue.record_id";
-                SQLiteConnection cnn = new SQLiteConnection("Data Source=" + db);
-                try
+                using (SQLiteConnection cnn = new SQLiteConnection("Data Source=" + db))
                 {
-                    cnn.Open();
+                    try
+                    {
+                        cnn.Open();
+                    }
+                    catch (SQLiteException e)
+                    {
+                        WriteLog(e.InnerException + "\n" + e.StackTrace + "\n" + e.Message);
+                        MessageBox.Show("Your iPhone backup is encrypted. Open iTunes and disable the 'Encrypt iPhone Backup' option.");
+                        Cursor.Current = Cursors.Default;
+                        return;
+                    }
+                    using (SQLiteCommand cmd = new SQLiteCommand(cnn) { CommandText = Dsql })
+                    using (SQLiteDataReader reader = cmd.ExecuteReader())
+                    {
+                        addressBook = new List<Person>();
+                        while (reader.Read())
+                        {
+                            Person entry = new Person();
+                            entry.RowId = (int)((long)reader["ROWID"]);
+                            if (reader["first"] != DBNull.Value)
+                                entry.First = (string)reader["first"];
+                            if (reader["last"] != DBNull.Value)
+                                entry.Last = (string)reader["last"];
+                            if (reader["organization"] != DBNull.Value)
+                                entry.Organization = (string)reader["organization"];
+                            if (reader["value"] != DBNull.Value)
+                                entry.Address = (string)reader["value"];      
+                            addressBook.Add(entry);
+                        }
+                        reader.Close();
+                    }
+                    cnn.Close();
                 }
-                catch (SQLiteException e)
-                {
-                    WriteLog(e.InnerException + "\n" + e.StackTrace + "\n" + e.Message);
-                    MessageBox.Show("Your iPhone backup is encrypted. Open iTunes and disable the 'Encrypt iPhone Backup' option.");
-                    Cursor.Current = Cursors.Default;
-                    return;
-                }
-                SQLiteDataReader reader = new SQLiteCommand(cnn) { CommandText = Dsql }.ExecuteReader();
-                addressBook = new List<Person>();
-                while (reader.Read())
-                {
-                    Person entry = new Person();
-                    entry.RowId = (int)((long)reader["ROWID"]);
-                    if (reader["first"] != DBNull.Value)
-                        entry.First = (string)reader["first"];
-                    if (reader["last"] != DBNull.Value)
-                        entry.Last = (string)reader["last"];
-                    if (reader["organization"] != DBNull.Value)
-                        entry.Organization = (string)reader["organization"];
-                    if (reader["value"] != DBNull.Value)
-                        entry.Address = (string)reader["value"];      
-                    addressBook.Add(entry);
-                }
-                reader.Close();
-                cnn.Close();
             }
             else
             {
@@ -568,14 +573,15 @@ namespace WindowsApplication1
         {
             try
             {
-                SQLiteConnection cnn = new SQLiteConnection("Data Source=" + db.SmsDB);
-                cnn.Open();
-                DbCommand cmd;
-                cmd = new SQLiteCommand(cnn);
-                cmd.CommandText = "select count(*) from message";
-                int c = Convert.ToInt32(cmd.ExecuteScalar());
-                cnn.Close();
-                return c;
+                using (SQLiteConnection cnn = new SQLiteConnection("Data Source=" + db.SmsDB))
+                using (DbCommand cmd = new SQLiteCommand(cnn))
+                {
+                    cnn.Open();
+                    cmd.CommandText = "select count(*) from message";
+                    int c = Convert.ToInt32(cmd.ExecuteScalar());
+                    cnn.Close();
+                    return c;
+                }
             }
             catch (Exception e)
             {
@@ -591,11 +597,13 @@ namespace WindowsApplication1
             cmd.CommandText = "select ROWID from chat where chat_identifier = @chat_id";
             cmd.Parameters.Add(new SQLiteParameter("@chat_id", chat_id));
             int c = Convert.ToInt32(cmd.ExecuteScalar());
+            cmd.Dispose();
 
-            SQLiteDataReader reader = new SQLiteCommand(cnn)
+            SQLiteCommand namesCmd = new SQLiteCommand(cnn)
             { CommandText = "select id from chat_handle_join left join handle on handle_id = rowid " +
                             "where chat_id = " + c.ToString()
-            }.ExecuteReader();
+            };
+            SQLiteDataReader reader = namesCmd.ExecuteReader();
 
             string names = "";
             while (reader.Read())
@@ -603,6 +611,8 @@ namespace WindowsApplication1
                 if (names != "") names += ";";
                 names += reader[0].ToString();
             }
+            reader.Close();
+            namesCmd.Dispose();
             return names;
         }
 
@@ -676,21 +686,22 @@ namespace WindowsApplication1
                         break;
                 }
 
-                var time = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).ToString();
-                time = "+" + time.Replace(":", "").Substring(0, 4);
+                var offset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+                var time = (offset < TimeSpan.Zero ? "-" : "+") + offset.ToString("hhmm");
                 if (time == "+0000") time = "GMT";
                 var culture = System.Globalization.CultureInfo.GetCultureInfoByIetfLanguageTag("en-US");
 
                 SQLiteConnection cnn = new SQLiteConnection("Data Source=" + db.SmsDB);
+                SQLiteCommand cmd = null;
+                SQLiteDataReader r = null;
                 try
                 {
                     cnn.Open();
-                    SQLiteCommand cmd;
                     cmd = new SQLiteCommand(cnn);
                     cmd.CommandText = "select count(*) from message";
                     int count = Convert.ToInt32(cmd.ExecuteScalar());
                     cmd.CommandText = Dsql;
-                    SQLiteDataReader r = cmd.ExecuteReader();
+                    r = cmd.ExecuteReader();
                     while (r.Read())
                     {
                         Application.DoEvents();
@@ -880,8 +891,6 @@ namespace WindowsApplication1
                                 break;
                         }
                     }
-                    r.Close();
-                    cnn.Close();
                 }
                 catch (SQLiteException e)
                 {
@@ -889,6 +898,12 @@ namespace WindowsApplication1
                     MessageBox.Show("Can't read the selected iPhone backup from iTunes. Make sure you made a full backup of the phone and encryption and iCloud are disabled.\n\nThen select the latest backup from the left column.");
                     Cursor.Current = Cursors.Default;
                     return null;
+                }
+                finally
+                {
+                    if (r != null) r.Close();
+                    if (cmd != null) cmd.Dispose();
+                    cnn.Close();
                 }
             }
             catch (SQLiteException e)
@@ -1030,7 +1045,7 @@ namespace WindowsApplication1
                     bytes = stream.Read(recvData, 0, recvData.Length);
                     if (bytes != 0)
                     {
-                        res = Encoding.ASCII.GetString(recvData, 0, bytes);
+                        res += Encoding.ASCII.GetString(recvData, 0, bytes);
                     }
                 } while (bytes > 0);
             }
@@ -1060,13 +1075,13 @@ namespace WindowsApplication1
                 unlock.Visible = false;
             }
 
+            AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
             showHelp();
 
             preview.IsWebBrowserContextMenuEnabled = false;
             preview.AllowWebBrowserDrop = false;
 
             Version ver = Assembly.GetExecutingAssembly().GetName().Version;
-            AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
             SMSExportVersion = ver.Major * 1000 + ver.Minor * 100 + ver.Build;
 
             fontpath = AppPath + "custom.ttf";
@@ -1074,7 +1089,7 @@ namespace WindowsApplication1
             this.Text = "iPhone Text Messages " + ver.Major + "." + ver.Minor + "." + ver.Build + " (c) 2021 - All rights reserved";
             WriteLog(this.Text);
 
-            if (!File.Exists("System.Data.SQLite.dll"))
+            if (!File.Exists(AppPath + "System.Data.SQLite.dll"))
             {
                 MessageBox.Show("Some required files are missing. Please reinstall the program and launch it from the Start Menu.");
                 Application.Exit();
@@ -1222,11 +1237,11 @@ namespace WindowsApplication1
                                 derection = "outgoing";
                             who = UserNumber;
                         }
-                        string msg = sms.Text;
+                        string msg = HttpUtility.HtmlEncode(sms.Text);
                         page += "<p class='" + derection + "_date'>" + who + "<br />" + sms.Date + "</p><br style='clear:both;'/>\n";
                         if (msg != "")
                         {
-                            if (msg.Length <= 4)
+                            if (sms.Text.Length <= 4)
                                 msg = "&nbsp;&nbsp;&nbsp;&nbsp;" + msg + "&nbsp;&nbsp;&nbsp;&nbsp;";
                             page += "<p class='" + derection + "'>" + msg + "</p><br style='clear:both;'/>\n";
                         }

@@ -91,9 +91,7 @@ namespace WindowsApplication1
 
             if (sms.Count > 0)
             {
-                // Sorts on the Date string rather than realDate, so the order is only right when
-                // the Date text sorts the same way as the dates themselves.
-                sms = sms.OrderByDescending(s => s.Date).ToList();
+                sms = sms.OrderByDescending(s => s.realDate).ToList();
                 newest = sms[0].realDate;
             }
 
@@ -107,7 +105,7 @@ namespace WindowsApplication1
 
             if (sms.Count > 0)
             {
-                sms = sms.OrderBy(s => s.Date).ToList();
+                sms = sms.OrderBy(s => s.realDate).ToList();
                 oldest = sms[0].realDate;
             }
 
@@ -122,41 +120,44 @@ namespace WindowsApplication1
         {
             attachments = new List<string>();
 
-            SQLiteConnection sms_db = new SQLiteConnection("Data Source=" + SmsDB);
-            sms_db.Open();
-
-            // Messages are matched by RowId, so RowId must be set before this runs.
-            string Query = "select filename from message_attachment_join left join attachment on attachment_id = rowid where message_id = " + RowId.ToString();
-            SQLiteCommand querySMSDB = new SQLiteCommand(sms_db);
-            querySMSDB.CommandText = Query;
-
-            SQLiteDataReader res = querySMSDB.ExecuteReader();
-            while (res.Read())
+            using (SQLiteConnection sms_db = new SQLiteConnection("Data Source=" + SmsDB))
             {
-                try
+                sms_db.Open();
+
+                // Messages are matched by RowId, so RowId must be set before this runs.
+                string Query = "select filename from message_attachment_join left join attachment on attachment_id = rowid where message_id = " + RowId.ToString();
+                SQLiteCommand querySMSDB = new SQLiteCommand(sms_db);
+                querySMSDB.CommandText = Query;
+
+                using (querySMSDB)
+                using (SQLiteDataReader res = querySMSDB.ExecuteReader())
+                while (res.Read())
                 {
-                    System.Security.Cryptography.SHA1CryptoServiceProvider sha1 =new System.Security.Cryptography.SHA1CryptoServiceProvider();
+                    try
+                    {
+                        System.Security.Cryptography.SHA1CryptoServiceProvider sha1 =new System.Security.Cryptography.SHA1CryptoServiceProvider();
 
-                    string filename = Convert.ToString(res[0]);
-                    // Drops the first two characters of the stored path, so a null or shorter
-                    // filename throws and the empty catch skips that attachment.
-                    filename = filename.Remove(0, 2);
-                    string hashfilename = "MediaDomain-" + filename;
+                        string filename = Convert.ToString(res[0]);
+                        // Drops the first two characters of the stored path, so a null or shorter
+                        // filename throws and the empty catch skips that attachment.
+                        filename = filename.Remove(0, 2);
+                        string hashfilename = "MediaDomain-" + filename;
 
-                    // The hash covers the "MediaDomain-" prefix joined to the trimmed path, hashed
-                    // as UTF-8, so changing either changes every name.
-                    byte[] crypto = sha1.ComputeHash(Encoding.UTF8.GetBytes(hashfilename));
+                        // The hash covers the "MediaDomain-" prefix joined to the trimmed path, hashed
+                        // as UTF-8, so changing either changes every name.
+                        byte[] crypto = sha1.ComputeHash(Encoding.UTF8.GetBytes(hashfilename));
 
-                    // Gives 40 lowercase hex characters with the dashes from BitConverter removed,
-                    // e.g. bytes 0A-1B become "0a1b".
-                    string newdir = BitConverter.ToString(crypto).Replace("-", "").ToLower();
+                        // Gives 40 lowercase hex characters with the dashes from BitConverter removed,
+                        // e.g. bytes 0A-1B become "0a1b".
+                        string newdir = BitConverter.ToString(crypto).Replace("-", "").ToLower();
 
-                    attachments.Add(newdir);
+                        attachments.Add(newdir);
+                    }
+                    catch (Exception) { }
                 }
-                catch (Exception) { }
-            }
 
-            sms_db.Close();
+                sms_db.Close();
+            }
 
             return attachments.Count;
         }

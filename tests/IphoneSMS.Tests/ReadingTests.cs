@@ -90,6 +90,18 @@ public class ReadingTests
         });
     }
 
+    [Fact]
+    public void The_newest_and_oldest_dates_follow_the_dates_not_their_text()
+    {
+        var december = new SMS { realDate = new DateTime(2019, 12, 5) };
+        var january = new SMS { realDate = new DateTime(2020, 1, 1) };
+        var both = new List<SMS> { december, january };
+        both.ForEach(s => s.Date = s.realDate.ToString());
+
+        Assert.Equal(january.realDate, SMS.getNewestSMSDate(both));
+        Assert.Equal(december.realDate, SMS.getOldestDate(both));
+    }
+
     const string HandleAndAttachments =
         "create table handle (ROWID integer primary key, id text); insert into handle values (1, '+15550111');" +
         "create table attachment (ROWID integer primary key, filename text);" +

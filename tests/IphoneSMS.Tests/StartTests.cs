@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -22,10 +23,11 @@ public class StartTests
     }
 
     [Fact]
-    public void The_help_button_loads_the_guide()
+    public void The_help_button_loads_the_guide_when_started_from_another_folder()
     {
         var home = new Home();
         home.AddBackup("device1", "14.2", false, Home.Ios14Messages);
+        Environment.CurrentDirectory = home.Root;
 
         Home.OnUiThread(() =>
         {
