@@ -185,32 +185,32 @@ namespace WindowsApplication1
             emailInput.Left = 80;
             popup.Controls.Add(emailInput);
 
-            Button buttonCancel = new Button();
-            buttonCancel.Text = "Purchase";
-            buttonCancel.Top = 90;
-            buttonCancel.Width = 80;
-            buttonCancel.Height = 30;
-            buttonCancel.Left = 100;
-            buttonCancel.Click += PurchaseWeb;
-            popup.Controls.Add(buttonCancel);
+            Button button = new Button();
+            button.Text = "Purchase";
+            button.Top = 90;
+            button.Width = 80;
+            button.Height = 30;
+            button.Left = 100;
+            button.Click += PurchaseWeb;
+            popup.Controls.Add(button);
 
-            buttonCancel = new Button();
-            buttonCancel.Text = "OK";
-            buttonCancel.Top = 90;
-            buttonCancel.Width = 80;
-            buttonCancel.Height = 30;
-            buttonCancel.Left = 200;
-            buttonCancel.Click += VerifyEmail;
-            popup.Controls.Add(buttonCancel);
+            button = new Button();
+            button.Text = "OK";
+            button.Top = 90;
+            button.Width = 80;
+            button.Height = 30;
+            button.Left = 200;
+            button.Click += VerifyEmail;
+            popup.Controls.Add(button);
 
-            buttonCancel = new Button();
-            buttonCancel.Text = "Cancel";
-            buttonCancel.Top = 90;
-            buttonCancel.Width = 80;
-            buttonCancel.Height = 30;
-            buttonCancel.Left = 300;
-            buttonCancel.Click += ClosePopup;
-            popup.Controls.Add(buttonCancel);
+            button = new Button();
+            button.Text = "Cancel";
+            button.Top = 90;
+            button.Width = 80;
+            button.Height = 30;
+            button.Left = 300;
+            button.Click += ClosePopup;
+            popup.Controls.Add(button);
 
             popup.ShowDialog();
         }
@@ -1195,8 +1195,8 @@ namespace WindowsApplication1
                 {
                     string Number = focused.Tag.ToString();
 
-                    List<SMS> huge = lista_sms.Where(s => s.Number == Number).OrderBy(o => o.realDate).ToList();
-                    preview.DocumentText = huge.Count().ToString();
+                    List<SMS> conversation = lista_sms.Where(s => s.Number == Number).OrderBy(o => o.realDate).ToList();
+                    preview.DocumentText = conversation.Count().ToString();
 
                     string header = File.ReadAllText(AppPath + "header.htm");
                     string page = "<html>" + header + "<body>\n";
@@ -1204,46 +1204,46 @@ namespace WindowsApplication1
                     string Address = "";
                     string ph = "";
                     string me = "";
-                    if (huge[0].Address == huge[0].Number)
+                    if (conversation[0].Address == conversation[0].Number)
                     {
-                        Address = "<br />" + huge[0].Number;
-                        ph = huge[0].Number;
+                        Address = "<br />" + conversation[0].Number;
+                        ph = conversation[0].Number;
                         me = UserName + "<br />" + UserNumber;
                     }
                     else
                     {
-                        Address = huge[0].Address + "<br />" + huge[0].Number;
-                        ph = huge[0].Number;
+                        Address = conversation[0].Address + "<br />" + conversation[0].Number;
+                        ph = conversation[0].Number;
                         me = UserName + "<br />" + UserNumber;
                     }
                     page += "<table cellpadding=0 cellspacing=0 style='width:100%;font-family:verdana;font-size:12px;font-weight:bold;border:0;margin:0px;'><tr style='background-color:#dadada;'><td style='text-align:left;padding:10px;'>" +
                         Address + "</td><td style='text-align:right;padding:10px;'>" + me + "</td></tr></table><br /><div style='padding:10px;'>";
 
-                    foreach (var sms in huge)
+                    foreach (var sms in conversation)
                     {
-                        string derection = "";
+                        string direction = "";
                         string who = "";
                         if (sms.Dir == "in")
                         {
-                            derection = "incoming";
+                            direction = "incoming";
                             who = ph;
                         }
                         else
                         {
                             if (sms.Imessage)
-                                derection = "imessage";
+                                direction = "imessage";
                             else
                             if (sms.Dir == "out")
-                                derection = "outgoing";
+                                direction = "outgoing";
                             who = UserNumber;
                         }
                         string msg = HttpUtility.HtmlEncode(sms.Text);
-                        page += "<p class='" + derection + "_date'>" + who + "<br />" + sms.Date + "</p><br style='clear:both;'/>\n";
+                        page += "<p class='" + direction + "_date'>" + who + "<br />" + sms.Date + "</p><br style='clear:both;'/>\n";
                         if (msg != "")
                         {
                             if (sms.Text.Length <= 4)
                                 msg = "&nbsp;&nbsp;&nbsp;&nbsp;" + msg + "&nbsp;&nbsp;&nbsp;&nbsp;";
-                            page += "<p class='" + derection + "'>" + msg + "</p><br style='clear:both;'/>\n";
+                            page += "<p class='" + direction + "'>" + msg + "</p><br style='clear:both;'/>\n";
                         }
                         try
                         {
@@ -1341,23 +1341,23 @@ namespace WindowsApplication1
 
                 Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.NORMAL, BaseColor.Black);
                 Paragraph prg = new Paragraph("\n\n", normal);
-                List<SMS> huge = lista_sms.Where(s => s.Number == Number).OrderBy(o => o.realDate).ToList();
-                if (huge[0].Address == huge[0].Number)
+                List<SMS> conversation = lista_sms.Where(s => s.Number == Number).OrderBy(o => o.realDate).ToList();
+                if (conversation[0].Address == conversation[0].Number)
                 {
-                    Address = "\n" + huge[0].Number;
-                    ph = huge[0].Number;
+                    Address = "\n" + conversation[0].Number;
+                    ph = conversation[0].Number;
                     me = UserName + "\n" + UserNumber;
                 }
                 else
                 {
-                    Address = huge[0].Address + "\n" + huge[0].Number;
-                    ph = huge[0].Number;
+                    Address = conversation[0].Address + "\n" + conversation[0].Number;
+                    ph = conversation[0].Number;
                     me = UserName + "\n" + UserNumber;
                 }
                 doc.NewPage();
                 doc.Add(pdfHeader(Address + "\n\n", me + "\n\n"));
                 doc.Add(prg);
-                foreach (var sms in huge)
+                foreach (var sms in conversation)
                 {
                     try
                     {
@@ -1411,9 +1411,9 @@ namespace WindowsApplication1
             tab1.LockedWidth = true;
             tab1.SetWidths(widths);
 
-            Font normal = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.BOLD, BaseColor.Black);
+            Font bold = new Font(BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false), 10f, iTextSharp.text.Font.BOLD, BaseColor.Black);
             PdfPCell cell;
-            cell = new PdfPCell(new Phrase(from, normal));
+            cell = new PdfPCell(new Phrase(from, bold));
             cell.Colspan = 1;
             cell.HorizontalAlignment = 0;
             cell.BorderWidthTop = 1;
@@ -1422,7 +1422,7 @@ namespace WindowsApplication1
             cell.BorderWidthRight = 0;
             tab1.AddCell(cell);
 
-            cell = new PdfPCell(new Phrase(to, normal));
+            cell = new PdfPCell(new Phrase(to, bold));
             cell.Colspan = 1;
             cell.HorizontalAlignment = 2;
             cell.BorderWidthTop = 1;
@@ -1581,8 +1581,8 @@ namespace WindowsApplication1
             tab1.KeepTogether = true;
 
             image.Alignment = Image.MIDDLE_ALIGN;
-            double width = image.Width / image.Height;
-            image.ScaleAbsolute(159f, (float)(159 / width));
+            double aspectRatio = image.Width / image.Height;
+            image.ScaleAbsolute(159f, (float)(159 / aspectRatio));
 
             PdfPCell cell = new PdfPCell(image);
             cell.Colspan = 2;
@@ -1608,8 +1608,8 @@ namespace WindowsApplication1
             tab1.AddCell(cell);
 
             image.Alignment = Image.RIGHT_ALIGN;
-            double width = image.Width / image.Height;
-            image.ScaleAbsolute(159f, (float)(159 / width));
+            double aspectRatio = image.Width / image.Height;
+            image.ScaleAbsolute(159f, (float)(159 / aspectRatio));
 
             cell = new PdfPCell(image);
             cell.HorizontalAlignment = 2;
