@@ -1415,7 +1415,7 @@ namespace WindowsApplication1
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(from, bold));
             cell.Colspan = 1;
-            cell.HorizontalAlignment = 0;
+            cell.HorizontalAlignment = Element.ALIGN_LEFT;
             cell.BorderWidthTop = 1;
             cell.BorderWidthBottom = 1;
             cell.BorderWidthLeft = 0;
@@ -1424,7 +1424,7 @@ namespace WindowsApplication1
 
             cell = new PdfPCell(new Phrase(to, bold));
             cell.Colspan = 1;
-            cell.HorizontalAlignment = 2;
+            cell.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell.BorderWidthTop = 1;
             cell.BorderWidthBottom = 1;
             cell.BorderWidthLeft = 0;
@@ -1447,7 +1447,7 @@ namespace WindowsApplication1
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(date, normal));
             cell.Colspan = 2;
-            cell.Border = 0;
+            cell.Border = Rectangle.NO_BORDER;
             tab1.AddCell(cell);
             if (msg != "\n\n")
             {
@@ -1456,20 +1456,20 @@ namespace WindowsApplication1
                 rr.gColor = 229;
                 rr.bColor = 234;
                 cell = new PdfPCell { CellEvent = rr };
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 cell.Phrase = new Phrase(msg, normal);
                 cell.RunDirection = isArabic(msg);
                 tab1.AddCell(cell);
                 cell = new PdfPCell();
                 cell.Colspan = 1;
-                cell.HorizontalAlignment = 0;
-                cell.Border = 0;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
                 var image = iTextSharp.text.Image.GetInstance(AppPath + "gray_triangle.png");
                 image.Alignment = Image.MIDDLE_ALIGN;
                 cell = new PdfPCell(image);
                 cell.Colspan = 2;
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
             }
             return tab1;
@@ -1488,15 +1488,15 @@ namespace WindowsApplication1
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(date, normal));
             cell.Colspan = 2;
-            cell.Border = 0;
-            cell.HorizontalAlignment = 2;
+            cell.Border = Rectangle.NO_BORDER;
+            cell.HorizontalAlignment = Element.ALIGN_RIGHT;
             tab1.AddCell(cell);
             if (msg != "\n\n")
             {
                 cell = new PdfPCell();
                 cell.Colspan = 1;
-                cell.HorizontalAlignment = 0;
-                cell.Border = 0;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
 
                 RoundRectangle rr = new RoundRectangle();
@@ -1504,20 +1504,20 @@ namespace WindowsApplication1
                 rr.gColor = 223;
                 rr.bColor = 73;
                 cell = new PdfPCell { CellEvent = rr };
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 cell.Phrase = new Phrase(msg, normal);
                 cell.RunDirection = isArabic(msg);
                 tab1.AddCell(cell);
                 cell = new PdfPCell();
                 cell.Colspan = 1;
-                cell.HorizontalAlignment = 0;
-                cell.Border = 0;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
                 var image = iTextSharp.text.Image.GetInstance(AppPath + "green_triangle.png");
                 image.Alignment = Image.RIGHT_ALIGN;
                 cell = new PdfPCell(image);
                 cell.Colspan = 1;
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
             }
             return tab1;
@@ -1536,15 +1536,15 @@ namespace WindowsApplication1
             PdfPCell cell;
             cell = new PdfPCell(new Phrase(date, normal));
             cell.Colspan = 2;
-            cell.Border = 0;
-            cell.HorizontalAlignment = 2;
+            cell.Border = Rectangle.NO_BORDER;
+            cell.HorizontalAlignment = Element.ALIGN_RIGHT;
             tab1.AddCell(cell);
             if (msg != "\n\n")
             {
                 cell = new PdfPCell();
                 cell.Colspan = 1;
-                cell.HorizontalAlignment = 0;
-                cell.Border = 0;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
 
                 RoundRectangle rr = new RoundRectangle();
@@ -1552,20 +1552,20 @@ namespace WindowsApplication1
                 rr.gColor = 139;
                 rr.bColor = 253;
                 cell = new PdfPCell { CellEvent = rr };
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 cell.Phrase = new Phrase(msg, normal);
                 cell.RunDirection = isArabic(msg);
                 tab1.AddCell(cell);
                 cell = new PdfPCell();
                 cell.Colspan = 1;
-                cell.HorizontalAlignment = 0;
-                cell.Border = 0;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
                 var image = iTextSharp.text.Image.GetInstance(AppPath + "blue_triangle.png");
                 image.Alignment = Image.RIGHT_ALIGN;
                 cell = new PdfPCell(image);
                 cell.Colspan = 1;
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 tab1.AddCell(cell);
             }
             return tab1;
@@ -1586,7 +1586,7 @@ namespace WindowsApplication1
 
             PdfPCell cell = new PdfPCell(image);
             cell.Colspan = 2;
-            cell.Border = 0;
+            cell.Border = Rectangle.NO_BORDER;
             cell.PaddingBottom = 20f;
             tab1.AddCell(cell);
             return tab1;
@@ -1603,8 +1603,8 @@ namespace WindowsApplication1
 
             PdfPCell cell = new PdfPCell();
             cell.Colspan = 1;
-            cell.HorizontalAlignment = 0;
-            cell.Border = 0;
+            cell.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell.Border = Rectangle.NO_BORDER;
             tab1.AddCell(cell);
 
             image.Alignment = Image.RIGHT_ALIGN;
@@ -1612,9 +1612,9 @@ namespace WindowsApplication1
             image.ScaleAbsolute(159f, (float)(159 / aspectRatio));
 
             cell = new PdfPCell(image);
-            cell.HorizontalAlignment = 2;
+            cell.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell.Colspan = 1;
-            cell.Border = 0;
+            cell.Border = Rectangle.NO_BORDER;
             cell.PaddingBottom = 20f;
             tab1.AddCell(cell);
 
