@@ -20,8 +20,7 @@ namespace WindowsApplication1
         private int versionNumber;
         private string model;
         /// <summary>
-        /// Number of messages the backup reports, stored as given and not checked against the
-        /// database.
+        /// Number of messages in the backup's message database, counted when the backup is found.
         /// </summary>
         private int smsCount;
 
